@@ -153,8 +153,8 @@ namespace GetActiveDMS
                     string line;
                     while ((line = sr.ReadLine()) != null)
                     {
-                        // Lines are not trimmed here, so an indented header or entry is copied as
-                        // an ordinary line.
+                        // Lines are not trimmed here, so an indented header is copied as an
+                        // ordinary line.
                         if (!line.StartsWith(";", StringComparison.OrdinalIgnoreCase))
                         {
                             if (line.StartsWith("[", StringComparison.OrdinalIgnoreCase) && line.EndsWith("]", StringComparison.OrdinalIgnoreCase))
@@ -175,10 +175,9 @@ namespace GetActiveDMS
                             }
                             else if (!settingWritten)
                             {
-                                // The line must start with the entry name directly followed by '='
-                                // (case-insensitive); "DMSKennung = 1" is copied unchanged,
-                                // because of the space before '='.
-                                if (sectionEntryMatch && line.StartsWith(entry + "=", StringComparison.OrdinalIgnoreCase))
+                                // Matched as in ReadSetting (case-insensitive, spaces removed for
+                                // the test only), so "  DMSKennung = 1" is replaced as well.
+                                if (sectionEntryMatch && line.Trim().Replace(" ", "").StartsWith(entry + "=", StringComparison.OrdinalIgnoreCase))
                                 {
                                     swTemp.WriteLine(entry + "=" + value);
                                     settingWritten = true;
@@ -267,9 +266,8 @@ namespace GetActiveDMS
                     string line;
                     while ((line = sr.ReadLine()) != null)
                     {
-                        // Trimmed lines are what get written, so indentation is lost. Lines
-                        // starting with ";" fall through the next test without being written,
-                        // which removes every comment line from the file.
+                        // Trimmed lines are what get written, so indentation is lost. Comment
+                        // lines are kept unless they lie in a section being removed.
                         line = line.Trim();
 
                         if (!line.StartsWith(";", StringComparison.OrdinalIgnoreCase))
@@ -317,6 +315,10 @@ namespace GetActiveDMS
                                     swTemp.WriteLine(line);
                                 }
                             }
+                        }
+                        else if (!IgnoreSettingsLines)
+                        {
+                            swTemp.WriteLine(line);
                         }
                     }
                 }
@@ -386,9 +388,7 @@ namespace GetActiveDMS
                 string line;
                 while ((line = sr.ReadLine()) != null)
                 {
-                    // The ";" check uses the untrimmed line, so an indented comment containing '='
-                    // inside the section is listed as an entry.
-                    if (!string.IsNullOrEmpty(line.Trim()) && !line.StartsWith(";", StringComparison.OrdinalIgnoreCase))
+                    if (!string.IsNullOrEmpty(line.Trim()) && !line.Trim().StartsWith(";", StringComparison.OrdinalIgnoreCase))
                     {
                         // Case-insensitive under the current culture, unlike ReadSetting.
                         if (line.Trim().Equals("[" + section + "]", StringComparison.CurrentCultureIgnoreCase))
@@ -402,9 +402,9 @@ namespace GetActiveDMS
                         else if (SectionFound)
                         {
                             int eq = line.IndexOf('=');
-                            // Requires at least two characters before '=', so "a=1" is skipped;
-                            // lines without '=' give -1 and are skipped as well.
-                            if (eq > 1)
+                            // Requires a name before '='; lines without '=' give -1 and are
+                            // skipped.
+                            if (eq > 0)
                                 EntriesList.Add(line.Substring(0, eq).Trim());
                         }
                     }

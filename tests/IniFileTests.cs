@@ -68,6 +68,17 @@ namespace GetActiveDMS.Tests
         }
 
         [Fact]
+        public void WriteSetting_ReplacesEntryWrittenWithSpacesOrIndented()
+        {
+            IniFile ini = Ini("[OUTPUT]", "DMSKennung = 1", "  Other=5", "[X]");
+
+            ini.WriteSetting("OUTPUT", "DMSKennung", "3");
+            ini.WriteSetting("OUTPUT", "Other", "6");
+
+            Assert.Equal(new[] { "[OUTPUT]", "DMSKennung=3", "Other=6", "[X]" }, File.ReadAllLines(ini.FileName));
+        }
+
+        [Fact]
         public void WriteSetting_CreatesMissingFile()
         {
             IniFile ini = new IniFile(Path.Combine(folder, "new.ini"));
@@ -90,6 +101,18 @@ namespace GetActiveDMS.Tests
         }
 
         [Fact]
+        public void DeleteSetting_KeepsCommentsOutsideRemovedSection()
+        {
+            IniFile ini = Ini("; head", "[A]", "; note", "x=1", "y=2", "[B]", "; b", "z=3");
+
+            ini.DeleteSetting("A", "x");
+            Assert.Equal(new[] { "; head", "[A]", "; note", "y=2", "[B]", "; b", "z=3" }, File.ReadAllLines(ini.FileName));
+
+            ini.DeleteSetting("B");
+            Assert.Equal(new[] { "; head", "[A]", "; note", "y=2" }, File.ReadAllLines(ini.FileName));
+        }
+
+        [Fact]
         public void GetSections_ListsNamesInFileOrder()
         {
             IniFile ini = Ini("; [X]", "[B]", "b=1", "", "  [A]  ");
@@ -104,6 +127,14 @@ namespace GetActiveDMS.Tests
 
             Assert.Equal(new[] { "kk", "bb" }, ini.GetEntries("a"));
             Assert.Equal(new[] { "bx", "by" }, ini.GetEntries("B"));
+        }
+
+        [Fact]
+        public void GetEntries_ListsOneCharacterNamesAndSkipsIndentedComments()
+        {
+            IniFile ini = Ini("[A]", "  ; x=1", "a=1", "bb=2");
+
+            Assert.Equal(new[] { "a", "bb" }, ini.GetEntries("A"));
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace GetActiveDMS.Tests
         public void WritesThreeWhenKeyExists()
         {
             string iniFile = Path.Combine(folder, "present.ini");
-            File.WriteAllLines(iniFile, new[] { "[INPUT]", "a=1", "[OUTPUT]", "DMSKennung=1", "[LAST]", "b=2" });
+            File.WriteAllLines(iniFile, new[] { "[INPUT]", "a=1", "[OUTPUT]", "DMSKennung = 1", "[LAST]", "b=2" });
             Registry.ClassesRoot.CreateSubKey(Key).Close();
 
             Run(iniFile);
