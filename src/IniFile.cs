@@ -99,9 +99,10 @@ namespace GetActiveDMS
                         }
                         else if (SectionFound)
                         {
-                            // Spaces are removed only for this test, so "Key = v" matches entry
-                            // "Key"; appending "=" keeps "KeyX=v" from matching "Key".
-                            if (line.Replace(" ", "").StartsWith(entry + "=", StringComparison.OrdinalIgnoreCase))
+                            // Spaces are removed from line and entry only for this test, so
+                            // "Key = v" matches entry "Key" and "My Key=v" entry "My Key";
+                            // appending "=" keeps "KeyX=v" from matching "Key".
+                            if (line.Replace(" ", "").StartsWith(entry.Replace(" ", "") + "=", StringComparison.OrdinalIgnoreCase))
                             {
                                 // The value is everything after the first '=', trimmed: "Key = a=b
                                 // " gives "a=b".
@@ -177,7 +178,7 @@ namespace GetActiveDMS
                             {
                                 // Matched as in ReadSetting (case-insensitive, spaces removed for
                                 // the test only), so "  DMSKennung = 1" is replaced as well.
-                                if (sectionEntryMatch && line.Trim().Replace(" ", "").StartsWith(entry + "=", StringComparison.OrdinalIgnoreCase))
+                                if (sectionEntryMatch && line.Trim().Replace(" ", "").StartsWith(entry.Replace(" ", "") + "=", StringComparison.OrdinalIgnoreCase))
                                 {
                                     swTemp.WriteLine(entry + "=" + value);
                                     settingWritten = true;
@@ -309,8 +310,8 @@ namespace GetActiveDMS
                                     swTemp.WriteLine(line);
                                 }
                                 else if (!((
-                                              line.ToUpper(CultureInfo.InvariantCulture).StartsWith((entry.ToUpper(CultureInfo.InvariantCulture) + "="),
-                                                  StringComparison.OrdinalIgnoreCase)) && sectionName == section))
+                                              line.Replace(" ", "").ToUpper(CultureInfo.InvariantCulture).StartsWith((entry.Replace(" ", "").ToUpper(CultureInfo.InvariantCulture) + "="),
+                                                  StringComparison.OrdinalIgnoreCase)) && sectionName.Equals(section, StringComparison.OrdinalIgnoreCase)))
                                 {
                                     swTemp.WriteLine(line);
                                 }

@@ -37,9 +37,10 @@ namespace GetActiveDMS.Tests
         [Fact]
         public void ReadSetting_ReadsTrimmedValueOfItsOwnSectionOnly()
         {
-            IniFile ini = Ini("[A]", " k = a=b ", "[B]", "j=2");
+            IniFile ini = Ini("[A]", " k = a=b ", "My Key=m", "[B]", "j=2");
 
             Assert.Equal("a=b", ini.ReadSetting("A", "k"));
+            Assert.Equal("m", ini.ReadSetting("A", "My Key"));
             Assert.Equal("", ini.ReadSetting("A", "j"));
             Assert.Equal("", ini.ReadSetting("B", "k"));
             Assert.Equal("", ini.ReadSetting("C", "k"));
@@ -70,12 +71,13 @@ namespace GetActiveDMS.Tests
         [Fact]
         public void WriteSetting_ReplacesEntryWrittenWithSpacesOrIndented()
         {
-            IniFile ini = Ini("[OUTPUT]", "DMSKennung = 1", "  Other=5", "[X]");
+            IniFile ini = Ini("[OUTPUT]", "DMSKennung = 1", "  Other=5", "My Key=7", "[X]");
 
             ini.WriteSetting("OUTPUT", "DMSKennung", "3");
             ini.WriteSetting("OUTPUT", "Other", "6");
+            ini.WriteSetting("OUTPUT", "My Key", "8");
 
-            Assert.Equal(new[] { "[OUTPUT]", "DMSKennung=3", "Other=6", "[X]" }, File.ReadAllLines(ini.FileName));
+            Assert.Equal(new[] { "[OUTPUT]", "DMSKennung=3", "Other=6", "My Key=8", "[X]" }, File.ReadAllLines(ini.FileName));
         }
 
         [Fact]
@@ -91,7 +93,7 @@ namespace GetActiveDMS.Tests
         [Fact]
         public void DeleteSetting_DropsEntryOfItsSectionOrWholeSection()
         {
-            IniFile ini = Ini("[A]", "x=1", "y=2", "[B]", "x=3", "[a]", "z=4");
+            IniFile ini = Ini("[A]", "x = 1", "y=2", "[B]", "x=3", "[a]", "z=4");
 
             ini.DeleteSetting("A", "x");
             Assert.Equal(new[] { "[A]", "y=2", "[B]", "x=3", "[a]", "z=4" }, File.ReadAllLines(ini.FileName));
