@@ -11,8 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
-using System.Security.Cryptography;
 
 namespace GetActiveDMS
 {
@@ -82,7 +80,7 @@ namespace GetActiveDMS
             // Reset at every header, so only lines between "[section]" and the next header are
             // searched; a later duplicate of the same section is searched again.
             bool SectionFound = false;
-            using (StreamReader sr = new System.IO.StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+            using (StreamReader sr = new StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 string line;
                 while ((line = sr.ReadLine()) != null)
@@ -134,7 +132,7 @@ namespace GetActiveDMS
                 File.Delete(tempFileName);
             }
 
-            using (StreamWriter swTemp = new System.IO.StreamWriter(@tempFileName, false))
+            using (StreamWriter swTemp = new StreamWriter(tempFileName, false))
             {
                 // sectionEntryMatch is true while copying lines of the target section;
                 // settingWritten makes sure the entry is emitted only once.
@@ -149,7 +147,7 @@ namespace GetActiveDMS
                     fsNew.Close();
                 }
 
-                using (StreamReader sr = new System.IO.StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+                using (StreamReader sr = new StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
                 {
                     string line;
                     while ((line = sr.ReadLine()) != null)
@@ -243,7 +241,7 @@ namespace GetActiveDMS
 
             if (string.IsNullOrEmpty(section))
             {
-                throw new System.ArgumentNullException("section");
+                throw new ArgumentNullException("section");
             }
 
             if (!File.Exists(fileName))
@@ -257,12 +255,12 @@ namespace GetActiveDMS
                 File.Delete(tempFileName);
             }
 
-            using (StreamWriter swTemp = new System.IO.StreamWriter(@tempFileName, false))
+            using (StreamWriter swTemp = new StreamWriter(tempFileName, false))
             {
                 // True while skipping the lines of a section being removed; the next non-matching
                 // header clears it.
                 bool IgnoreSettingsLines = false;
-                using (StreamReader sr = new System.IO.StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+                using (StreamReader sr = new StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
                 {
                     string line;
                     while ((line = sr.ReadLine()) != null)
@@ -351,7 +349,7 @@ namespace GetActiveDMS
                 throw new FileNotFoundException("File <" + fileName + "> not found");
             }
 
-            using (StreamReader sr = new System.IO.StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+            using (StreamReader sr = new StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 string line;
                 while ((line = sr.ReadLine()) != null)
@@ -383,7 +381,7 @@ namespace GetActiveDMS
                 throw new FileNotFoundException("File <" + fileName + "> not found");
             }
 
-            using (StreamReader sr = new System.IO.StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+            using (StreamReader sr = new StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 bool SectionFound = false;
                 string line;
