@@ -105,7 +105,7 @@ namespace GetActiveDMS
                                 // The value is everything after the first '=', trimmed: "Key = a=b
                                 // " gives "a=b".
                                 int eq = line.IndexOf('=');
-                                return (line.Substring(eq + 1)).Trim();
+                                return line.Substring(eq + 1).Trim();
                             }
                         }
                     }
@@ -143,8 +143,7 @@ namespace GetActiveDMS
                 // the tail writes the header and entry.
                 if (!File.Exists(fileName))
                 {
-                    FileStream fsNew = File.Create(FileName);
-                    fsNew.Close();
+                    File.Create(FileName).Close();
                 }
 
                 using (StreamReader sr = new StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
@@ -276,8 +275,7 @@ namespace GetActiveDMS
                                 //--------------------------------------------------------------
                                 //Section Deleting Part
                                 //--------------------------------------------------------------
-                                sectionName = line;
-                                sectionName = sectionName.Substring(1, sectionName.Length - 2);
+                                sectionName = line.Substring(1, line.Length - 2);
 
                                 // Case-insensitive header match. With an entry given, the header
                                 // is kept and only matching entries below it are dropped.
